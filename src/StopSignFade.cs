@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Mole.Util;
 using UnityEngine;
-using Mole.Controller.KinematicCharacterController;
+using static Mole.Controller.KinematicCharacterController;
 
 public class StopSignFade : MonoBehaviour
 {

@@ -28,7 +28,7 @@ namespace Mole.Gameplay
 		{
 			// Only a living character is killed and announced, so repeated touches before removal
 			// don't raise the event twice.
-			if (go.TryGetComponent<KinematicCharacterController>(out var kcc) && !kcc.IsDead)
+			if (go.TryGetComponent<Controller.KinematicCharacterController>(out var kcc) && !kcc.IsDead)
 			{
 				Debug.Log($"<color=purple>[DeathObject]</color> Killing player {go.name}");
 

@@ -51,7 +51,7 @@ namespace Mole.Gameplay
       if (_currentPlayerCount == 1)
       {
         // At least one living controller is required, because ccs[0] throws on an empty list.
-        var ccs = FindObjectsOfType<KinematicCharacterController>().Where(kcc => !kcc.IsDead).ToList();
+        var ccs = FindObjectsOfType<Controller.KinematicCharacterController>().Where(kcc => !kcc.IsDead).ToList();
         // The survivor is moved to (10000, 10000, 10000), out of the arena, and dropped from the
         // camera group.
         ccs[0].Motor.SetPosition(Vector3.one * 10000, true);

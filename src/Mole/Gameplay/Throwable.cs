@@ -1,4 +1,3 @@
-using Mole.Controller;
 using Mole.Util;
 using System.Collections;
 using System.Collections.Generic;
@@ -6,6 +5,7 @@ using UnityEngine;
 
 namespace Mole.Gameplay
 {
+    using Mole.Controller;
     [RequireComponent(typeof(Rigidbody), typeof(Collider))]
     public class Throwable : MonoBehaviour
     {

@@ -1,10 +1,10 @@
-using Mole.Controller;
 using Mole.Util;
 using System.Collections.Generic;
 using UnityEngine;
 
 namespace Mole.Gameplay
 {
+    using Mole.Controller;
     /// <summary>
     /// Kann ein Throwable-GameObject in die Hand nehmen und wieder werfen.
     /// </summary>

@@ -66,7 +66,7 @@ namespace Mole.Util
             // Assumes at least one living character exists; with none alive, indexing the empty
             // list throws. With several alive, whichever FindObjectsOfType returns first is
             // treated as the winner.
-            KinematicCharacterController winner = FindObjectsOfType<KinematicCharacterController>().Where((kcc) => !kcc.IsDead).ToList()[0];
+            Controller.KinematicCharacterController winner = FindObjectsOfType<Controller.KinematicCharacterController>().Where((kcc) => !kcc.IsDead).ToList()[0];
             yield return new WaitForSeconds(0.5f);
             // Passes the marker's localRotation, not its world rotation, so the two differ
             // whenever the marker has a rotated parent.

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Mole.Controller;
 
 namespace Mole.Util
 {
+    using Mole.Controller;
     public static class Extensions
     {
         /// <summary>

@@ -1,0 +1,105 @@
+using Mole.Gameplay;
+using Mole.Management;
+using Mole.UI;
+using Mole.Util;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using UnityEngine.UI.ProceduralImage;
+using UnityEngine.Video;
+using static Example.Game;
+
+namespace Example
+{
+    /// <summary>The scenes, built in code in build-index order.</summary>
+    public static class Scenes
+    {
+        public const string Intro = "Assets/Scenes/Intro.unity", MainMenu = "Assets/Scenes/MainMenu.unity",
+            Lobby = "Assets/Scenes/Lobby.unity", Level = "Assets/Scenes/Level1.unity";
+
+        public static void Register()
+        {
+            Engine.AddScene(Intro, BuildIntro);
+            Engine.AddScene(MainMenu, BuildMainMenu);
+            Engine.AddScene(Lobby, BuildLobby);
+            Engine.AddScene(Level, BuildLevel);
+        }
+
+        static void BuildIntro()
+        {
+            var video = Make("Video");
+            video.Add<VideoPlayer>("clip", new VideoClip { name = "Intro", length = 2 });
+            video.Add<LoadSceneAfterVideo>();
+
+            var managers = Make("Managers");
+            var fade = Make("Fade", default, managers.transform, false).Add<Image>("color", new Color(0, 0, 0, 0));
+            var loadingScreen = Make("LoadingScreen", default, managers.transform, false);
+            var background = Make("Background", default, loadingScreen.transform).Add<Image>();
+            var bar = Make("LoadingBar", default, loadingScreen.transform).Add<ProceduralImage>("type", "Filled");
+            var buttons = Make("ButtonPrompt", default, loadingScreen.transform, false);
+            buttons.Add<TMP_Text>("text", "Press any button");
+            managers.Add<SceneManagement>(
+                "_mainMenu", Assets.Scene(MainMenu), "_lobby", Assets.Scene(Lobby), "_levels", Assets.Levels,
+                "_fade", fade, "_loadingScreen", loadingScreen, "_backGroundImage", background, "_loadingBar", bar,
+                "_buttons", buttons, "_loadingAudioSource", managers.Add<AudioSource>());
+            managers.Add<ScoreManagement>("_pointsToWin", Assets.PointsToWin, "_playerKilledByEvent", Assets.PlayerKilledBy,
+                "_startMatch", Assets.StartMatch, "_endMatch", Assets.MatchOver);
+            managers.Add<EventSystem>();
+            managers.Add<BuildManager>();
+        }
+
+        static void BuildMainMenu()
+        {
+            var menu = Make("Menu");
+            var play = Make("Play", default, menu.transform);
+            play.Add<Button>();
+            play.Add<SceneManagementButton>("_methodToCall", "LoadLobby");
+            var quit = Make("Quit", default, menu.transform);
+            quit.Add<Button>();
+            quit.Add<QuitButton>();
+            menu.Add<SetFirstSelectedOnEnable>("_selected", play);
+            menu.Add<SetSelectedOnFocusGained>("_select", play);
+            menu.Add<AssignAllJoysticksToSystemPlayer>();
+        }
+
+        static void BuildLobby()
+        {
+            Arena();
+            var information = Make("Information", default, null, false);
+            information.Add<TMP_Text>("text", "All players ready");
+            var lobby = Make("Lobby").Add<Lobby>("_information", information, "_spawnPlayer", Assets.SpawnPlayer, "_allPlayersReady", Assets.AllPlayersReady);
+            var zone = Make("ReadyZone", new Vector3(0, 1, 4));
+            zone.Add<BoxCollider>("size", new Vector3(6, 2, 3));
+            lobby.Set("_zones", new[] { zone.Add<LobbyZone>("_lobby", lobby) });
+            var countdown = Make("Countdown");
+            countdown.Add<TMP_Text>();
+            countdown.Add<TimerDisplay>("_timer", Assets.LobbyTimer);
+            Make("StartMatchTimer").Add<StartMatchTimer>("_timer", Assets.LobbyTimer, "_allPlayersReady", Assets.AllPlayersReady,
+                "_startMatch", Assets.StartMatch, "_gameObjectsToDisplayOnCountdown", new System.Collections.Generic.List<GameObject> { countdown });
+            Make("ReturnToMenu").Add<ReturnToMenuOnButtonHold>("_action", RewiredConsts.Action.Pause);
+        }
+
+        static void BuildLevel()
+        {
+            Arena();
+            var countdown = Make("RoundCountdown");
+            countdown.Add<TMP_Text>();
+            countdown.Add<TimerDisplay>("_timer", Assets.RoundTimer);
+            Make("Countdown").Add<Countdown>("_timer", Assets.RoundTimer, "_mode", "OnStart");
+        }
+
+        /// <summary>What the lobby and the level share: camera, ground, player spawn points and their handler.</summary>
+        static void Arena()
+        {
+            var camera = Make("Main Camera", new Vector3(0, 15, -10));
+            camera.tag = "MainCamera";
+            camera.Add<Camera>();
+            var ground = Make("Ground", new Vector3(0, -0.5f, 0));
+            ground.tag = "Ground";
+            ground.Add<BoxCollider>("size", new Vector3(30, 1, 30));
+            for (int i = 0; i < 4; i++) Make("PlayerSpawn" + i, new Vector3(-3 + 2 * i, 0, 0)).Add<SpawnPoint>("_allowedObjects", "Players");
+            Make("PlayerSpawnHandler").Add<PlayerSpawnHandler>("_spawnPlayerEvent", Assets.SpawnPlayer, "_playerPrefab", Assets.Player, "_playerMaterials", Assets.PlayerMaterials);
+        }
+    }
+}
