@@ -1,4 +1,3 @@
-using System.Linq;
 using Example;
 using Mole.Management;
 using UnityEngine;
@@ -27,9 +26,9 @@ namespace Mole.Tests
         public void MenuSelectsPlayOnOpenAndOnFocusAndQuits()
         {
             Game.Run("wait 2.2");
-            var play = GameObject("Play");
+            var play = Play.Find("Play");
             Assert.Same(play, EventSystem.current.currentSelectedGameObject);
-            EventSystem.current.SetSelectedGameObject(GameObject("Quit"));
+            EventSystem.current.SetSelectedGameObject(Play.Find("Quit"));
             Game.Run("focus");
             Assert.Same(play, EventSystem.current.currentSelectedGameObject);
             Game.Run("click Quit");
@@ -49,7 +48,5 @@ namespace Mole.Tests
             Game.Run("wait 2.1");
             Assert.Equal(Scenes.MainMenu, Engine.ActiveScene);
         }
-
-        static GameObject GameObject(string name) => Object.FindObjectsOfType<Transform>().First(t => t.gameObject.name == name).gameObject;
     }
 }
