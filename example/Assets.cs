@@ -1,3 +1,4 @@
+using Mole.Gameplay;
 using Mole.Management;
 using UnityAtoms.BaseAtoms;
 using UnityEngine;
@@ -19,7 +20,7 @@ namespace Example
         public static FloatReference LobbyTimer, RoundTimer;
         public static Material[] PlayerMaterials;
         public static LevelData[] Levels;
-        public static GameObject Player;
+        public static GameObject Player, Hammer;
 
         public static void Create()
         {
@@ -44,6 +45,7 @@ namespace Example
 
             Engine.CreatingAssets = true;
             Player = MakePlayer();
+            Hammer = MakeHammer();
             Engine.CreatingAssets = false;
         }
 
@@ -56,15 +58,46 @@ namespace Example
             var model = Make("Model", Vector3.zero, root.transform);
             model.Add<SkinnedMeshRenderer>("sharedMaterial", new Material());
             var hand = Make("Hand", new Vector3(0, 1, 0.3f), root.transform);
+            var dashLine = Make("DashLine", Vector3.zero, root.transform);
+            dashLine.Add<LineRenderer>();
+            dashLine.Add<DashLine>();
+            var chargeIndicator = Make("ChargeIndicator", Vector3.zero, root.transform);
+            var leapIndicator = Make("LeapIndicator", Vector3.zero, root.transform, false);
+            leapIndicator.Add<MeshRenderer>("sharedMaterial", new Material());
+            var stunIcon = Make("StunIcon", new Vector3(0, 2.5f, 0), root.transform, false);
+            stunIcon.Add<StunIcon>();
+
             root.Add<global::KinematicCharacterController.KinematicCharacterMotor>();
             root.Add<Rigidbody>("isKinematic", true);
             root.Add<CapsuleCollider>();
             var reader = root.Add<CharacterInputReader>();
             root.Add<KinematicCharacterController>("_characterInputReader", reader, "_hand", hand.transform);
             var walking = root.Add<WalkingModifier>();
-            root.Add<ForceReceiver>();
-            root.Add<CharacterInputBinder>("_characterInputReader", reader, "_walkingModifier", walking);
+            var forceReceiver = root.Add<ForceReceiver>();
+            var digging = root.Add<DiggingModifier>("_model", model.transform, "_undigLayer", (LayerMask)1, "_digLayer", (LayerMask)(1 << 8), "_dashLine", dashLine.GetComponent<DashLine>());
+            var dash = root.Add<DashModifier>();
+            var charge = root.Add<HammerChargeModifier>("_indicator", chargeIndicator);
+            var leap = root.Add<HammerLeapModifier>("_indicator", leapIndicator.transform);
+            var stunned = root.Add<StunnedModifier>("_stunIcon", stunIcon);
+            var death = root.Add<DeathModifier>();
+            foreach (Behaviour state in new Behaviour[] { digging, dash, charge, leap, stunned, death }) state.enabled = false;
+            var thrower = root.Add<Thrower>("_hand", hand.transform, "_throwDirection", new Vector2(1, 0.3f), "_throwStrength", 15f);
+            root.Add<Outline>();
+            root.Add<CharacterInputBinder>("_characterInputReader", reader, "_walkingModifier", walking, "_diggingModifier", digging,
+                "_hammerChargeModifier", charge, "_dashModifier", dash, "_hammerLeapModifier", leap);
+            root.Add<CharacterStateMachine>("_characterInputReader", reader, "_forceReceiver", forceReceiver, "_thrower", thrower,
+                "_walkingModifier", walking, "_diggingModifier", digging, "_dashModifier", dash, "_hammerChargeModifier", charge,
+                "_hammerLeapModifier", leap, "_stunnedModifier", stunned, "_deathModifier", death);
             return root;
+        }
+
+        static GameObject MakeHammer()
+        {
+            var hammer = Make("Hammer");
+            hammer.Add<Rigidbody>();
+            hammer.Add<SphereCollider>("radius", 0.3f);
+            hammer.Add<Throwable>("_particles", hammer.Add<ParticleSystem>(), "_outline", hammer.Add<Outline>());
+            return hammer;
         }
     }
 }

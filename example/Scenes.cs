@@ -65,7 +65,7 @@ namespace Example
 
         static void BuildLobby()
         {
-            Arena();
+            Arena(new Vector3(-1, 0, 0), new Vector3(1, 0, 0), new Vector3(-3, 0, 0), new Vector3(3, 0, 0));
             var information = Make("Information", default, null, false);
             information.Add<TMP_Text>("text", "All players ready");
             var lobby = Make("Lobby").Add<Lobby>("_information", information, "_spawnPlayer", Assets.SpawnPlayer, "_allPlayersReady", Assets.AllPlayersReady);
@@ -82,7 +82,11 @@ namespace Example
 
         static void BuildLevel()
         {
-            Arena();
+            Arena(new Vector3(0, 0, -3), new Vector3(0, 0, -1), new Vector3(0, 0, 1), new Vector3(0, 0, 3));
+            var deathZone = Make("DeathZone", new Vector3(8, 0.5f, 0));
+            deathZone.Add<BoxCollider>("isTrigger", true, "size", new Vector3(2, 1, 2));
+            deathZone.Add<DeathObject>("_playerKilledBy", Assets.PlayerKilledBy);
+            Object.Instantiate(Assets.Hammer, new Vector3(-2, 0.3f, 0), Quaternion.identity);
             var countdown = Make("RoundCountdown");
             countdown.Add<TMP_Text>();
             countdown.Add<TimerDisplay>("_timer", Assets.RoundTimer);
@@ -90,7 +94,7 @@ namespace Example
         }
 
         /// <summary>What the lobby and the level share: camera, ground, player spawn points and their handler.</summary>
-        static void Arena()
+        static void Arena(params Vector3[] spawnPoints)
         {
             var camera = Make("Main Camera", new Vector3(0, 15, -10));
             camera.tag = "MainCamera";
@@ -98,7 +102,7 @@ namespace Example
             var ground = Make("Ground", new Vector3(0, -0.5f, 0));
             ground.tag = "Ground";
             ground.Add<BoxCollider>("size", new Vector3(30, 1, 30));
-            for (int i = 0; i < 4; i++) Make("PlayerSpawn" + i, new Vector3(-3 + 2 * i, 0, 0)).Add<SpawnPoint>("_allowedObjects", "Players");
+            for (int i = 0; i < spawnPoints.Length; i++) Make("PlayerSpawn" + i, spawnPoints[i]).Add<SpawnPoint>("_allowedObjects", "Players");
             Make("PlayerSpawnHandler").Add<PlayerSpawnHandler>("_spawnPlayerEvent", Assets.SpawnPlayer, "_playerPrefab", Assets.Player, "_playerMaterials", Assets.PlayerMaterials);
         }
     }

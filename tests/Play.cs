@@ -42,8 +42,33 @@ namespace Mole.Tests
             Run("wait 4");
         }
 
+        /// <summary>The character that stands behind the other: in the level they spawn in a line along z.</summary>
+        public static (int back, int front) Lineup() => Character(0).transform.position.z < Character(1).transform.position.z ? (0, 1) : (1, 0);
+
+        /// <summary>Steers the stick toward a point on the ground until the character stands there.</summary>
+        public static void WalkTo(int pad, Vector3 target)
+        {
+            var mole = Character(pad).transform;
+            for (int i = 0; i < 100; i++)
+            {
+                var way = target - mole.position;
+                way.y = 0;
+                if (way.magnitude < 0.3f) break;
+                Run($"stick {pad} {way.normalized.x} {way.normalized.z}", "wait 0.05");
+            }
+            Run($"stick {pad} 0 0", "wait 0.3");
+        }
+
+        /// <summary>A tap of the stick: the character turns to it.</summary>
+        public static void Face(int pad, float x, float y) => Run($"stick {pad} {x} {y}", "wait 0.05", $"stick {pad} 0 0", "wait 0.3");
+
+        public static void Tap(int pad, string action) => Run($"press {pad} {action}", "wait 0.05", $"release {pad} {action}");
+
         public static Controller.KinematicCharacterController Character(int id) =>
             Object.FindObjectsOfType<Controller.KinematicCharacterController>().First(c => c.ID == id);
+
+        public static Transform Child(Component parent, string name) =>
+            parent.GetComponentsInChildren<Transform>(true).First(t => t.gameObject.name == name);
 
         public static GameObject Find(string name) =>
             Resources.FindObjectsOfTypeAll<Transform>().First(t => t.gameObject.name == name).gameObject;

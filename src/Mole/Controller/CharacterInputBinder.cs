@@ -13,14 +13,12 @@ namespace Mole.Controller
         [SerializeField] private DashModifier _dashModifier = default;
         [SerializeField] private HammerLeapModifier _hammerLeapModifier = default;
 
-        /// <summary>
-        /// Only these four run each frame; UpdateHammerCharge is not called here.
-        /// </summary>
         private void Update() {
             UpdateWalking();
             UpdateDigging();
             UpdateHammerLeap();
             UpdateDash();
+            UpdateHammerCharge();
         }
 
         /// <summary>
