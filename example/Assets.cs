@@ -20,7 +20,7 @@ namespace Example
         public static FloatReference LobbyTimer, RoundTimer;
         public static Material[] PlayerMaterials;
         public static LevelData[] Levels;
-        public static GameObject Player, Hammer;
+        public static GameObject Player, Hammer, Minecart, ScoreItem;
 
         public static void Create()
         {
@@ -46,6 +46,11 @@ namespace Example
             Engine.CreatingAssets = true;
             Player = MakePlayer();
             Hammer = MakeHammer();
+            Minecart = Make("Minecart");
+            Minecart.Add<BoxCollider>("size", new Vector3(1.2f, 1, 1.2f));
+            Minecart.Add<Rigidbody>("useGravity", false);
+            Minecart.Add<Mole.LevelElements.Minecart>();
+            ScoreItem = MakeScoreItem();
             Engine.CreatingAssets = false;
         }
 
@@ -89,6 +94,17 @@ namespace Example
                 "_walkingModifier", walking, "_diggingModifier", digging, "_dashModifier", dash, "_hammerChargeModifier", charge,
                 "_hammerLeapModifier", leap, "_stunnedModifier", stunned, "_deathModifier", death);
             return root;
+        }
+
+        static GameObject MakeScoreItem()
+        {
+            var item = Make("ScoreItem", default, null, false);
+            item.Add<ScoreViewItem>("_pointsToWin", PointsToWin, "_startMatch", StartMatch,
+                "_label", Make("Label", default, item.transform).Add<TMPro.TMP_Text>(),
+                "_background", Make("Background", default, item.transform).Add<UnityEngine.UI.Image>(),
+                "_bar", Make("Bar", default, item.transform).Add<UnityEngine.UI.Image>(),
+                "_scoreProgress", Make("Progress", default, item.transform).Add<UnityEngine.UI.Image>("type", "Filled", "fillAmount", 0f));
+            return item;
         }
 
         static GameObject MakeHammer()

@@ -1,4 +1,8 @@
+using System;
+using System.Reflection;
+using Cinemachine;
 using Mole.Gameplay;
+using Mole.LevelElements;
 using Mole.Management;
 using Mole.UI;
 using Mole.Util;
@@ -52,9 +56,7 @@ namespace Example
         static void BuildMainMenu()
         {
             var menu = Make("Menu");
-            var play = Make("Play", default, menu.transform);
-            play.Add<Button>();
-            play.Add<SceneManagementButton>("_methodToCall", "LoadLobby");
+            var play = Button(menu, "Play", "LoadLobby");
             var quit = Make("Quit", default, menu.transform);
             quit.Add<Button>();
             quit.Add<QuitButton>();
@@ -86,11 +88,50 @@ namespace Example
             var deathZone = Make("DeathZone", new Vector3(8, 0.5f, 0));
             deathZone.Add<BoxCollider>("isTrigger", true, "size", new Vector3(2, 1, 2));
             deathZone.Add<DeathObject>("_playerKilledBy", Assets.PlayerKilledBy);
-            Object.Instantiate(Assets.Hammer, new Vector3(-2, 0.3f, 0), Quaternion.identity);
+            var pit = Make("Pit", new Vector3(0, -10, 0));
+            pit.Add<BoxCollider>("isTrigger", true, "size", new Vector3(200, 1, 200));
+            pit.Add<DeathObject>("_playerKilledBy", Assets.PlayerKilledBy, "_destroyOnCollision", true);
+            UnityEngine.Object.Instantiate(Assets.Hammer, new Vector3(-2, 0.3f, 0), Quaternion.identity);
+            foreach (var x in new[] { -10, 10 }) Make("ItemSpawn", new Vector3(x, 1, 10)).Add<SpawnPoint>("_allowedObjects", "Items");
+            Make("ItemSpawnHandler").Add<ItemSpawnHandler>("_throwablePrefab", Assets.Hammer, "throwablesInSceneBeginning", 3);
+
+            var location = typeof(MinecartSpawner).GetNestedType("SpawnLocation", BindingFlags.NonPublic);
+            var locations = Array.CreateInstance(location, 1);
+            locations.SetValue(Activator.CreateInstance(location).Set("transform", Make("MinecartSpawn", new Vector3(-14, 0.6f, 5)).transform,
+                "direction", "x", "minMinecartSpeed", 4f, "maxMinecartSpeed", 6f), 0);
+            Make("MinecartSpawner").Add<MinecartSpawner>("_minecart", Assets.Minecart, "_spawnLocations", locations);
+
+            Make("LastPlayerStanding").Add<LastPlayerStanding>("_playerKilledBy", Assets.PlayerKilledBy, "_roundOver", Assets.RoundOver);
+            var group = Make("TargetGroup");
+            group.Add<CinemachineTargetGroup>();
+            group.Add<CinemachineNullRemover>();
+            var playing = Make("PlayingCamera").Add<CinemachineVirtualCamera>();
+            var roundOver = Make("RoundOverCamera").Add<CinemachineVirtualCamera>();
+            Make("EndOfRoundSwitcher").Add<CinemachineEndOfRoundTargetSwitcher>("_roundOver", Assets.RoundOver,
+                "_endOfRoundWinnerPosition", Make("WinnerSpot", new Vector3(0, 0, -8)).transform, "_playingPosition", playing, "_roundOverPosition", roundOver);
+
+            var canvas = Make("EndOfRound");
+            var scoreView = Make("ScoreView", default, canvas.transform);
+            scoreView.Add<ScoreView>("_scoreViewItem", Assets.ScoreItem, "_playerMaterials", Assets.PlayerMaterials);
+            Button(scoreView, "Next", "LoadRandomLevel");
+            var winView = Make("WinView", default, canvas.transform);
+            winView.Add<WinnerNameFetcher>("_name", Make("WinnerName", default, winView.transform).Add<TMP_Text>(), "_playerMaterials", Assets.PlayerMaterials);
+            Button(winView, "MainMenu", "LoadMainMenu");
+            Button(winView, "Lobby", "LoadLobby");
+            canvas.Add<EORDisplayDecider>("_winView", winView, "_scoreView", scoreView, "_matchOver", Assets.MatchOver, "_roundOver", Assets.RoundOver);
+
             var countdown = Make("RoundCountdown");
             countdown.Add<TMP_Text>();
             countdown.Add<TimerDisplay>("_timer", Assets.RoundTimer);
             Make("Countdown").Add<Countdown>("_timer", Assets.RoundTimer, "_mode", "OnStart");
+        }
+
+        static GameObject Button(GameObject parent, string name, string method)
+        {
+            var button = Make(name, default, parent.transform);
+            button.Add<Button>();
+            button.Add<SceneManagementButton>("_methodToCall", method);
+            return button;
         }
 
         /// <summary>What the lobby and the level share: camera, ground, player spawn points and their handler.</summary>

@@ -32,7 +32,18 @@ namespace Mole.Tests
         public static void Level(params int[] pads)
         {
             Ready(pads);
-            Run("wait 2", $"press {pads[0]} UISubmit", "wait 0.05", $"release {pads[0]} UISubmit", "wait 0.5");
+            Run("wait 2", $"press {pads[0]} UISubmit");
+            while (Engine.ActiveScene != Scenes.Level) Engine.Frame();
+            LevelStart = Time.time;
+            Run($"release {pads[0]} UISubmit", "wait 0.5");
+        }
+
+        public static float LevelStart;
+
+        /// <summary>Runs the game until the level has been loaded that long.</summary>
+        public static void Until(float secondsIntoLevel)
+        {
+            while (Time.time < LevelStart + secondsIntoLevel) Engine.Frame();
         }
 
         /// <summary>In the level once the round's countdown has let the players move.</summary>
@@ -53,7 +64,7 @@ namespace Mole.Tests
             {
                 var way = target - mole.position;
                 way.y = 0;
-                if (way.magnitude < 0.3f) break;
+                if (way.magnitude < 0.3f || Character(pad).IsDead) break;
                 Run($"stick {pad} {way.normalized.x} {way.normalized.z}", "wait 0.05");
             }
             Run($"stick {pad} 0 0", "wait 0.3");
@@ -61,6 +72,18 @@ namespace Mole.Tests
 
         /// <summary>A tap of the stick: the character turns to it.</summary>
         public static void Face(int pad, float x, float y) => Run($"stick {pad} {x} {y}", "wait 0.05", $"stick {pad} 0 0", "wait 0.3");
+
+        /// <summary>The back mole charges the front one, which then walks into the death zone.</summary>
+        public static void KillFront()
+        {
+            var (back, front) = Lineup();
+            WalkTo(back, Character(front).transform.position - new Vector3(0, 0, 1.5f));
+            Run($"press {back} Attack", "wait 0.6", $"release {back} Attack", "wait 1.2");
+            WalkTo(front, new Vector3(8, 0, 0));
+        }
+
+        /// <summary>The score view's button, then the loading screen's prompt, then the round's countdown.</summary>
+        public static void NextRound() => Run("click Next", "wait 2", "press 0 UISubmit", "wait 0.05", "release 0 UISubmit", "wait 4.6");
 
         public static void Tap(int pad, string action) => Run($"press {pad} {action}", "wait 0.05", $"release {pad} {action}");
 
