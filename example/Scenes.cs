@@ -40,7 +40,11 @@ namespace Example
             var fade = Make("Fade", default, managers.transform, false).Add<Image>("color", new Color(0, 0, 0, 0));
             var loadingScreen = Make("LoadingScreen", default, managers.transform, false);
             var background = Make("Background", default, loadingScreen.transform).Add<Image>();
-            var bar = Make("LoadingBar", default, loadingScreen.transform).Add<ProceduralImage>("type", "Filled");
+            var barObject = new GameObject("LoadingBar", typeof(RectTransform));
+            barObject.transform.SetParent(loadingScreen.transform, false);
+            ((RectTransform)barObject.transform).sizeDelta = new Vector2(400, 30);
+            barObject.Add<RoundModifier>();
+            var bar = barObject.Add<ProceduralImage>("type", "Filled");
             var buttons = Make("ButtonPrompt", default, loadingScreen.transform, false);
             buttons.Add<TMP_Text>("text", "Press any button");
             managers.Add<SceneManagement>(
@@ -84,7 +88,11 @@ namespace Example
 
         static void BuildLevel()
         {
-            Arena(new Vector3(0, 0, -3), new Vector3(0, 0, -1), new Vector3(0, 0, 1), new Vector3(0, 0, 3));
+            Arena(new Vector3(0, 0, -3), new Vector3(0, 0, -1), new Vector3(0, 0, 1), new Vector3(0, 0, 3))
+                .Add<CameraMatrixManipulator>("_matrixContribution", 0.25f);
+            var stopSign = Make("StopSign", new Vector3(-6, 0, -6));
+            Make("Sign", new Vector3(0, 1.5f, 0), stopSign.transform).Add<MeshRenderer>("sharedMaterial", new Material());
+            stopSign.Add<StopSignFade>();
             var deathZone = Make("DeathZone", new Vector3(8, 0.5f, 0));
             deathZone.Add<BoxCollider>("isTrigger", true, "size", new Vector3(2, 1, 2));
             deathZone.Add<DeathObject>("_playerKilledBy", Assets.PlayerKilledBy);
@@ -135,7 +143,7 @@ namespace Example
         }
 
         /// <summary>What the lobby and the level share: camera, ground, player spawn points and their handler.</summary>
-        static void Arena(params Vector3[] spawnPoints)
+        static GameObject Arena(params Vector3[] spawnPoints)
         {
             var camera = Make("Main Camera", new Vector3(0, 15, -10));
             camera.tag = "MainCamera";
@@ -145,6 +153,7 @@ namespace Example
             ground.Add<BoxCollider>("size", new Vector3(30, 1, 30));
             for (int i = 0; i < spawnPoints.Length; i++) Make("PlayerSpawn" + i, spawnPoints[i]).Add<SpawnPoint>("_allowedObjects", "Players");
             Make("PlayerSpawnHandler").Add<PlayerSpawnHandler>("_spawnPlayerEvent", Assets.SpawnPlayer, "_playerPrefab", Assets.Player, "_playerMaterials", Assets.PlayerMaterials);
+            return camera;
         }
     }
 }

@@ -53,13 +53,14 @@ namespace UnityEngine
         public Transform transform { get; }
         public GameObject gameObject => this;
 
-        public GameObject(string name = "GameObject")
+        public GameObject(string name = "GameObject", params Type[] components)
         {
             this.name = name;
             Asset = Engine.CreatingAssets;
-            transform = new Transform();
+            transform = components.Contains(typeof(RectTransform)) ? new RectTransform() : new Transform();
             Engine.Attach(this, transform);
             if (!Asset) Engine.Created(this);
+            foreach (var type in components.Where(t => t != typeof(RectTransform))) Engine.Add(this, (Component)Activator.CreateInstance(type));
         }
 
         public bool activeSelf => Active;
@@ -170,6 +171,13 @@ namespace UnityEngine
             var v = Quaternion.Inverse(localRotation) * (inParent - localPosition);
             return new Vector3(v.x / localScale.x, v.y / localScale.y, v.z / localScale.z);
         }
+    }
+
+    /// <summary>A UI object's transform: a rectangle of sizeDelta centred on its pivot.</summary>
+    public class RectTransform : Transform
+    {
+        public Vector2 sizeDelta = new Vector2(100, 100);
+        public Rect rect => new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y);
     }
 
     public class Behaviour : Component

@@ -49,6 +49,7 @@ namespace UnityEngine.UI
     public class Graphic : EventSystems.UIBehaviour
     {
         public Color color = Color.white;
+        public RectTransform rectTransform => transform as RectTransform;
         public virtual void SetVerticesDirty() { }
     }
 
