@@ -108,7 +108,7 @@ namespace UnityEngine
             }
             if (grounded)
             {
-                velocity = new Vector3(velocity.x, velocity.y, velocity.z) * Mathf.Max(0, 1 - 8 * dt);
+                velocity *= Mathf.Max(0, 1 - 8 * dt);
                 angularVelocity *= Mathf.Max(0, 1 - 8 * dt);
             }
             _restTime = velocity.magnitude < 0.1f && (grounded || !useGravity) ? _restTime + dt : 0;
