@@ -116,6 +116,8 @@ namespace Mole.Tests
         public void HoldingPauseReturnsToTheMenu()
         {
             Play.Lobby(0);
+            Play.Run("press 0 Pause", "wait 1.5", "release 0 Pause", "wait 1");
+            Assert.Equal(Scenes.Lobby, Engine.ActiveScene);
             Play.Run("press 0 Pause", "wait 1.9");
             Assert.Equal(Scenes.Lobby, Engine.ActiveScene);
             Play.Run("wait 0.2");

@@ -35,6 +35,10 @@ namespace Mole.Tests
             var line = Back.GetComponentInChildren<DashLine>();
             Assert.Equal(Back.transform.position, line.StartPosition);
             Assert.Equal(Front.transform.position, line.EndPosition);
+            Play.Tap(_front, "Dig");
+            Play.Run("wait 0.05");
+            Assert.False(line.gameObject.activeSelf);
+            Play.Tap(_front, "Dig");
             var start = Back.transform.position;
             Play.Run($"stick {_back} 1 0", "wait 0.5", $"stick {_back} 0 0");
             Assert.InRange(Back.transform.position.x - start.x, 2f, 2.5f);
@@ -70,6 +74,25 @@ namespace Mole.Tests
             Assert.Equal(_back, Front.LastHitBy);
             Assert.True(Back.HasHammer);
             Assert.False(Front.HasHammer);
+        }
+
+        [Fact]
+        public void WithNoTargetInViewDashAndThrowGoAlongTheStickAndForward()
+        {
+            var spot = Back.transform.position;
+            Play.WalkTo(_back, new Vector3(-2, 0, 0));
+            Play.WalkTo(_back, spot);
+            Play.Face(_back, 0, -1);
+            Play.Tap(_back, "Interact");
+            Play.Run("wait 1.5");
+            Assert.True(Object.FindObjectOfType<Throwable>().transform.position.z < spot.z - 3);
+
+            Play.Tap(_back, "Dig");
+            Play.Run($"stick {_back} 1 0");
+            Play.Tap(_back, "Dash");
+            Play.Run($"stick {_back} 0 0", "wait 0.3");
+            Assert.True(Back.transform.position.x > spot.x + 2);
+            Assert.Equal(-1, Front.LastHitBy);
         }
 
         [Fact]
