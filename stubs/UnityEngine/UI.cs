@@ -77,7 +77,6 @@ namespace UnityEngine.SceneManagement
         internal int Scene;
         public bool allowSceneActivation = true;
         public float progress { get; internal set; }
-        public bool isDone => progress >= 1;
     }
 
     /// <summary>Loads finish at the end of the frame; LoadSceneAsync holds at 0.9 until activation is allowed.</summary>
