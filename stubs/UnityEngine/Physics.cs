@@ -161,7 +161,7 @@ namespace UnityEngine
                     {
                         if (depth >= 0) triggers.Add((a, b));
                     }
-                    else if (depth >= -0.02f && (ra != null && !ra.isKinematic || rb != null && !rb.isKinematic))
+                    else if (ra != null && !ra.isKinematic || rb != null && !rb.isKinematic)
                     {
                         collisions.Add((a, b));
                     }
