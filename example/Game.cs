@@ -24,30 +24,51 @@ namespace Example
             Engine.LoadFirstScene();
         }
 
-        /// <summary>Runs one typed command; only `screen` returns text.</summary>
+        /// <summary>Runs one typed command; only `screen` and a mistyped command return text.</summary>
         public static string Run(string line)
         {
             var words = line.Split('#')[0].Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0) return "";
-            Joystick Pad() => ReInput.controllers.Joysticks[int.Parse(words[1])];
-            switch (words[0])
+            string Word(int i) => i < words.Length ? words[i] : throw new Mistyped($"{words[0]}: a word is missing");
+            float Number(int i) => float.TryParse(Word(i), out var n) ? n : throw new Mistyped($"not a number: {words[i]}");
+            Joystick Pad() => int.TryParse(Word(1), out var j) && j >= 0 && j < ReInput.controllers.Joysticks.Count
+                ? ReInput.controllers.Joysticks[j] : throw new Mistyped($"no joystick {words[1]}");
+            try
             {
-                case "press": Pad().SetButton(words[2], true); break;
-                case "release": Pad().SetButton(words[2], false); break;
-                case "stick":
-                    Pad().SetAxis("MoveRight", float.Parse(words[2]));
-                    Pad().SetAxis("MoveForward", float.Parse(words[3]));
-                    break;
-                case "key": Engine.PressKey(Enum.Parse<KeyCode>(words[1])); break;
-                case "click":
-                    UnityEngine.Object.FindObjectsOfType<Button>().First(b => b.isActiveAndEnabled && b.gameObject.name == words[1]).onClick.Invoke();
-                    break;
-                case "focus": Engine.Focus(); break;
-                case "wait": Wait(float.Parse(words[1])); break;
-                case "screen": return Screen();
-                default: return $"unknown command: {words[0]}\n";
+                switch (words[0])
+                {
+                    case "press": Pad().SetButton(Word(2), true); break;
+                    case "release": Pad().SetButton(Word(2), false); break;
+                    case "stick":
+                        float x = Number(2), y = Number(3);
+                        Pad().SetAxis("MoveRight", x);
+                        Pad().SetAxis("MoveForward", y);
+                        break;
+                    case "key":
+                        Engine.PressKey(Enum.TryParse<KeyCode>(Word(1), out var key) && Enum.IsDefined(key) ? key : throw new Mistyped($"no key {words[1]}"));
+                        break;
+                    case "click":
+                        var name = Word(1);
+                        (UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.isActiveAndEnabled && b.gameObject.name == name)
+                            ?? throw new Mistyped($"no active button {name}")).onClick.Invoke();
+                        break;
+                    case "focus": Engine.Focus(); break;
+                    case "wait": Wait(Number(1)); break;
+                    case "screen": return Screen();
+                    default: return $"unknown command: {words[0]}\n";
+                }
+            }
+            catch (Mistyped e)
+            {
+                return e.Message + "\n";
             }
             return "";
+        }
+
+        /// <summary>A typed command whose own words can't be used; the game's own exceptions pass on.</summary>
+        class Mistyped : Exception
+        {
+            public Mistyped(string message) : base(message) { }
         }
 
         public static void Wait(float seconds)
