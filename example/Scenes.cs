@@ -73,7 +73,7 @@ namespace Example
         {
             Arena(new Vector3(-1, 0, 0), new Vector3(1, 0, 0), new Vector3(-3, 0, 0), new Vector3(3, 0, 0));
             var information = Make("Information", default, null, false);
-            information.Add<TMP_Text>("text", "All players ready");
+            information.Add<TMP_Text>("text", "Ready: the match starts when every player stands here");
             var lobby = Make("Lobby").Add<Lobby>("_information", information, "_spawnPlayer", Assets.SpawnPlayer, "_allPlayersReady", Assets.AllPlayersReady);
             var zone = Make("ReadyZone", new Vector3(0, 1, 4));
             zone.Add<BoxCollider>("size", new Vector3(6, 2, 3));
@@ -131,7 +131,9 @@ namespace Example
             var countdown = Make("RoundCountdown");
             countdown.Add<TMP_Text>();
             countdown.Add<TimerDisplay>("_timer", Assets.RoundTimer);
-            Make("Countdown").Add<Countdown>("_timer", Assets.RoundTimer, "_mode", "OnStart");
+            var onComplete = new UnityEngine.Events.UnityEvent();
+            onComplete.AddListener(() => countdown.SetActive(false));
+            Make("Countdown").Add<Countdown>("_timer", Assets.RoundTimer, "_mode", "OnStart", "_onComplete", onComplete);
         }
 
         static GameObject Button(GameObject parent, string name, string method)
