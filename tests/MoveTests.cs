@@ -66,6 +66,8 @@ namespace Mole.Tests
             Play.WalkTo(_front, new Vector3(-2, 0, 0));
             Play.WalkTo(_front, spot);
             Assert.True(Front.HasHammer);
+            Play.WalkTo(_back, spot - new Vector3(0, 0, 2.5f));
+            Play.Face(_back, 0, 1);
             Play.Tap(_back, "Dig");
             Play.Tap(_back, "Dash");
             Play.Run("wait 0.3");
@@ -74,6 +76,23 @@ namespace Mole.Tests
             Assert.Equal(_back, Front.LastHitBy);
             Assert.True(Back.HasHammer);
             Assert.False(Front.HasHammer);
+        }
+
+        [Fact]
+        public void ADashThatNeverTouchesItsTargetEndsOnTime()
+        {
+            Play.WalkTo(_front, new Vector3(-14.2f, 0, Front.transform.position.z));
+            Play.WalkTo(_back, Front.transform.position + new Vector3(3.2f, 0, -1.5f));
+            Play.Face(_back, -1, 0);
+            Play.Tap(_back, "Dig");
+            // The target falls off the ground, out of the dasher's reach.
+            Play.Run($"stick {_front} -1 0");
+            while (Front.transform.position.y > -0.1f) Engine.Frame();
+            Play.Run($"stick {_front} 0 0");
+            while (Front.transform.position.y > -2.5f) Engine.Frame();
+            Play.Tap(_back, "Dash");
+            Play.Run("wait 0.15");
+            Assert.Equal(State.Walking, Back.CurrentState);
         }
 
         [Fact]

@@ -87,6 +87,8 @@ namespace Mole.Controller
 
         private void UpdateWithTarget()
         {
+            _duration += Time.deltaTime;
+
             // Forcing _duration to the limit makes IsDashComplete true on this frame.
             if (_excludeStates.Contains(_targetController.CurrentState))
             {
