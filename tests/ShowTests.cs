@@ -95,6 +95,19 @@ namespace Mole.Tests
         }
 
         [Fact]
+        public void WithoutFadingTheLeapIndicatorShowsAtFullAlphaInTheMolesColour()
+        {
+            Assets.Player.GetComponent<HammerLeapModifier>().Set("_fadeIndicatorAlpha", false);
+            Play.Fight(0);
+            var indicator = Play.Child(Play.Character(0), "LeapIndicator").GetComponent<MeshRenderer>();
+            Play.Tap(0, "Dig");
+            Play.Tap(0, "Attack");
+            Assert.True(indicator.gameObject.activeSelf);
+            Assert.Equal(Assets.PlayerMaterials[0].color.r, indicator.material.color.r);
+            Assert.Equal(1, indicator.material.color.a);
+        }
+
+        [Fact]
         public void TheConditionalTriggerSetsOneTriggerAtATime()
         {
             var animator = new GameObject("Animator", typeof(Animator)).GetComponent<Animator>();

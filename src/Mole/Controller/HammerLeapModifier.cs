@@ -70,10 +70,10 @@ namespace Mole.Controller
 
         private void Start()
         {
-            if (Controller.TryGetComponentInChildren(out SkinnedMeshRenderer res, false))
+            if (_indicator && Controller.TryGetComponentInChildren(out SkinnedMeshRenderer res, false))
             {
                 var c = res.material.color;
-                _indicator.GetComponent<MeshRenderer>().material.color = new Color(c.r, c.g, c.b, _initialIndicatorAlpha);
+                _indicator.GetComponent<MeshRenderer>().material.color = new Color(c.r, c.g, c.b, _fadeIndicatorAlpha ? _initialIndicatorAlpha : _finalIndicatorAlpha);
             }
         }
 
@@ -96,9 +96,12 @@ namespace Mole.Controller
         {
             // The indicator is detached during the leap to stay fixed on the ground; here it is
             // re-attached and reset so the next leap begins at its resting spot.
-            _indicator.parent = Controller.transform;
-            _indicator.localPosition = _initialIndicatorPositionLocal;
-            _indicator.gameObject.SetActive(false);
+            if (_indicator)
+            {
+                _indicator.parent = Controller.transform;
+                _indicator.localPosition = _initialIndicatorPositionLocal;
+                _indicator.gameObject.SetActive(false);
+            }
 
             Controller?.RemoveModifier(this);
         }
@@ -153,9 +156,9 @@ namespace Mole.Controller
 
         private void CalculateLeapDestination()
         {
-            // Target = indicator position + distance travelled (8 * 0.125 = 1 by default) + 3
-            // extra forward; with a unit direction that is 4 units ahead.
-            _centerOfImpact = _indicator.position + (_inputVector * _movementSpeed * _leapDuration) + _inputVector * _impactOffsetForward;
+            // Target = indicator position (the character's without one) + distance travelled
+            // (8 * 0.125 = 1 by default) + 3 extra forward; with a unit direction that is 4 units ahead.
+            _centerOfImpact = (_indicator ? _indicator.position : Controller.transform.position) + (_inputVector * _movementSpeed * _leapDuration) + _inputVector * _impactOffsetForward;
             if (_indicator)
             {
                 _indicator.gameObject.SetActive(true);
