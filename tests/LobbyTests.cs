@@ -35,6 +35,11 @@ namespace Mole.Tests
             Play.Run("press 0 RegisterPlayer", "wait 0.05");
             Assert.Same(ReInput.controllers.Joysticks[0], ReInput.players.GetPlayer(1).controllers.Joysticks.Single());
             Assert.Equal(2, Object.FindObjectsOfType<Mole.Controller.KinematicCharacterController>().Length);
+
+            // With every point on cooldown the next player still gets a character.
+            foreach (var point in Object.FindObjectsOfType<Mole.Gameplay.SpawnPoint>()) point.Spawn(Assets.Hammer);
+            Play.Run("press 1 RegisterPlayer", "wait 0.05");
+            Assert.Equal(3, Object.FindObjectsOfType<Mole.Controller.KinematicCharacterController>().Length);
         }
 
         [Fact]

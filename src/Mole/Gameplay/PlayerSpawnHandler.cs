@@ -42,9 +42,11 @@ namespace Mole.Gameplay
         private void Respawn(int playerID) {
             SpawnPoint spawnPoint;
             if (_useRandomSpawnPoint) {
-                // With random spawning, this list is empty when every point is on cooldown, and
-                // Random.Range(0, 0) then yields index 0 into an empty list.
+                // When every point is on cooldown, any point is used, as the fixed mapping does.
                 var availSpawnPoints = _spawnPoints.Where(sp => sp.IsAvailable).ToList();
+                if (availSpawnPoints.Count == 0) {
+                    availSpawnPoints = _spawnPoints;
+                }
                 spawnPoint = availSpawnPoints[Random.Range(0, availSpawnPoints.Count)];
             } else {
                 // Fixed mapping wraps around: with 4 points, player 5 uses point 1 and ignores
