@@ -59,6 +59,10 @@ namespace Mole.Tests
 
             Play.Run("stick 1 -1 0", "wait 5");
             Assert.True(mole.position.y < -1);
+            // Off the ground it falls with gravity: each fifth of a second drops g * 0.2² more than the last.
+            var heights = new float[3];
+            for (int i = 0; i < 3; i++) { heights[i] = mole.position.y; Play.Run("wait 0.2"); }
+            Assert.Equal(9.81f * 0.04f, heights[1] - heights[2] - (heights[0] - heights[1]), 2);
         }
 
         [Fact]

@@ -125,12 +125,14 @@ namespace Mole.Controller
             }
             // Frame-rate independent smoothing: at 60 fps 1-exp(-0.25) moves about 22% toward the
             // target each step.
-            currentVelocity = Vector3.Lerp(currentVelocity, target, 1f - Mathf.Exp(-15 * deltaTime));
+            float smoothing = 1f - Mathf.Exp(-15 * deltaTime);
+            currentVelocity = Vector3.Lerp(currentVelocity, target, smoothing);
             if (!IsGrounded) {
                 // Falling speed builds up across frames while airborne and resets on stable
-                // ground.
+                // ground. The smoothing kept all of it but its smoothed share, so only that share
+                // and this step's gravity are added back.
+                currentVelocity += smoothing * _fallingVelocity + _gravity * deltaTime;
                 _fallingVelocity += _gravity * deltaTime;
-                currentVelocity += _fallingVelocity;
             } else {
                 _fallingVelocity = Vector3.zero;
             }
