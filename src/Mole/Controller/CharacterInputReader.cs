@@ -15,19 +15,19 @@ namespace Mole.Controller
         [SerializeField] private bool useRawInput = true;
         public int playerID = 0;
         [ActionIdProperty(typeof(RewiredConsts.Action))]
-        public int moveRightAction = 1;
+        public int moveRightAction = RewiredConsts.Action.MoveRight;
         [ActionIdProperty(typeof(RewiredConsts.Action))]
-        public int moveForwardAction = 0;
+        public int moveForwardAction = RewiredConsts.Action.MoveForward;
         [ActionIdProperty(typeof(RewiredConsts.Action))]
-        public int attackAction = 10;
+        public int attackAction = RewiredConsts.Action.Attack;
         [ActionIdProperty(typeof(RewiredConsts.Action))]
-        public int digAction = 9;
+        public int digAction = RewiredConsts.Action.Dig;
         [ActionIdProperty(typeof(RewiredConsts.Action))]
-        public int pauseAction = 12;
+        public int pauseAction = RewiredConsts.Action.Pause;
         [ActionIdProperty(typeof(RewiredConsts.Action))]
-        public int dashAction = 14;
+        public int dashAction = RewiredConsts.Action.Dash;
         [ActionIdProperty(typeof(RewiredConsts.Action))]
-        public int hammerAction = 17;
+        public int hammerAction = RewiredConsts.Action.Interact;
         private Player _player;
 
         private void Awake() {
