@@ -57,7 +57,7 @@ namespace Mole.Util
 
             // Category 0 is the same one Countdown turns back on, so players stay frozen until
             // something re-enables it.
-            RewiredMapHandler.SetMapActive(false, 0);
+            RewiredMapHandler.SetMapActive(false, RewiredConsts.Category.Default);
 
             StartCoroutine(SetPositionAndRotationOfWinner());
         }

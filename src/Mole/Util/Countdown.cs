@@ -72,7 +72,7 @@ namespace Mole.Util
             {
                 _onComplete.Invoke();
 
-                RewiredMapHandler.SetMapActive(true, 0);
+                RewiredMapHandler.SetMapActive(true, RewiredConsts.Category.Default);
 
                 // Disabling stops Update and, in OnEvent mode, unregisters the listener through
                 // OnDisable.

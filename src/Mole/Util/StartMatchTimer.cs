@@ -71,7 +71,7 @@ namespace Mole.Util
 
                 SceneManagement.Instance.LoadRandomLevel();
 
-                RewiredMapHandler.SetMapActive(false, 0);
+                RewiredMapHandler.SetMapActive(false, RewiredConsts.Category.Default);
 
                 foreach (GameObject gameObject in _gameObjectsToDisplayOnCountdown)
                 {
