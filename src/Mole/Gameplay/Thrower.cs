@@ -57,11 +57,11 @@ namespace Mole.Gameplay
                 return;
             }
             // Dead and digging players are excluded from auto-aim.
-            List<KinematicCharacterController.State> tempList = new List<KinematicCharacterController.State> {
+            List<KinematicCharacterController.State> excludeStates = new List<KinematicCharacterController.State> {
                 KinematicCharacterController.State.Dead,
                 KinematicCharacterController.State.Digging
             };
-            Transform target = transform.FindNearestPlayer(_maxDistance, _fieldOfView, tempList);
+            Transform target = transform.FindNearestPlayer(_maxDistance, _fieldOfView, excludeStates);
             Vector3 throwAmmountForward;
             // Aims straight at the nearest valid player within range and view angle, otherwise
             // along the facing direction scaled by _throwDirection.x.

@@ -30,18 +30,18 @@ namespace Mole.Management
 
     private void OnTriggerEnter(Collider other)
     {
-      if (other.CompareTag("Player") && other.TryGetComponent<CharacterInputReader>(out var cc))
+      if (other.CompareTag("Player") && other.TryGetComponent<CharacterInputReader>(out var inputReader))
       {
-        var player = ReInput.players.GetPlayer(cc.playerID);
+        var player = ReInput.players.GetPlayer(inputReader.playerID);
         PlayerEntered.Invoke(true, player, other.gameObject);
       }
     }
 
     private void OnTriggerExit(Collider other)
     {
-      if (other.CompareTag("Player") && other.TryGetComponent<CharacterInputReader>(out var cc))
+      if (other.CompareTag("Player") && other.TryGetComponent<CharacterInputReader>(out var inputReader))
       {
-        var player = ReInput.players.GetPlayer(cc.playerID);
+        var player = ReInput.players.GetPlayer(inputReader.playerID);
         PlayerEntered.Invoke(false, player, other.gameObject);
         // Stay sets the information again on every physics step while any player is still inside.
         _lobby.SetInformation(false);

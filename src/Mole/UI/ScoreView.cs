@@ -25,9 +25,9 @@ namespace Mole.UI {
       // One item is created for every Rewired player, playing or not. _playerMaterials needs an
       // entry at every player id.
       foreach (Player player in ReInput.players.Players) {
-        ScoreViewItem temp = Instantiate(_scoreViewItem, _parent).GetComponent<ScoreViewItem>();
-        temp.Init(player.id, player.name, _playerMaterials[player.id].color);
-        _items.Add(player.id, temp);
+        ScoreViewItem item = Instantiate(_scoreViewItem, _parent).GetComponent<ScoreViewItem>();
+        item.Init(player.id, player.name, _playerMaterials[player.id].color);
+        _items.Add(player.id, item);
       }
     }
 
