@@ -27,13 +27,12 @@ public class StopSignFade : MonoBehaviour
 
     private void Update()
     {
-        var ownPos = transform;
         float range = 5f;
         float angle = 180f;
         var ignoredStates = new List<State>{State.Dead};
         // Dead players are skipped. The search range of 5 exceeds _maxDistance, so players between
         // 4 and 5 units away show _minAlpha.
-        var nearestPlayerTransform = ownPos.FindNearestPlayer(range, angle, ignoredStates);
+        var nearestPlayerTransform = transform.FindNearestPlayer(range, angle, ignoredStates);
         if (nearestPlayerTransform)
         {
             var distance = Vector3.Distance(transform.position, nearestPlayerTransform.position);

@@ -19,7 +19,6 @@ public class UniformModifier : ProceduralImageModifier
 	public override Vector4 CalculateRadius (Rect imageRect)
 	{
 		// The same radius applies to all four corners, whatever the rect size.
-		float fRadius = radius;
-		return new Vector4 (fRadius, fRadius, fRadius, fRadius);
+		return new Vector4 (radius, radius, radius, radius);
 	}
 }
